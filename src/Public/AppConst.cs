@@ -149,7 +149,7 @@ namespace ModelColorTool.Public
         /// <typeparam name="T">拷贝类型</typeparam>
         /// <param name="obj">拷贝原型</param>
         /// <returns>拷贝目标</returns>
-        public static T Clone<T>(T obj)
+        public static T Clone<T>(this T obj)
         {
             using (Stream objectStream = new MemoryStream())
             {
