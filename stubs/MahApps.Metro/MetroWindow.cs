@@ -36,8 +36,8 @@ namespace MahApps.Metro.Controls.Dialogs
     /// </summary>
     public class MetroDialogSettings
     {
-        public string AffirmativeButtonText { get; set; } = "确定";
+        public string AffirmativeButtonText { get; set; }
 
-        public string NegativeButtonText { get; set; } = "取消";
+        public string NegativeButtonText { get; set; }
     }
 }

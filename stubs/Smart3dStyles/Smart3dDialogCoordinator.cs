@@ -41,7 +41,6 @@ namespace Smart3dStyles.Dialog
         {
             if (style == MessageDialogStyle.AffirmativeAndNegative)
             {
-                settings = settings ?? new MetroDialogSettings();
                 message += "\r\n\r\n是：" + settings.AffirmativeButtonText + "    否：" + settings.NegativeButtonText;
                 return Show(context, title, message, MessageBoxButton.YesNo, MessageBoxImage.Question);
             }

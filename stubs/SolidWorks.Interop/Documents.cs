@@ -47,7 +47,7 @@ namespace SolidWorks.Interop.sldworks
 
         public object GetComponents(bool topLevelOnly)
         {
-            return (topLevelOnly ? Components : AllComponents()).ToArray<object>();
+            return Components.ToArray<object>();
         }
 
         public int GetComponentCount(bool topLevelOnly)

@@ -60,7 +60,7 @@ namespace SolidWorks.Interop.sldworks
         public object MaterialPropertyValues
         {
             get { return _materialPropertyValues; }
-            set { _materialPropertyValues = (double[])((double[])value).Clone(); }
+            set { _materialPropertyValues = (double[])value; }
         }
 
         public bool Visible { get; set; }

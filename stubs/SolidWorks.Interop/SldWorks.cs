@@ -45,7 +45,7 @@ namespace SolidWorks.Interop.sldworks
 
         public ModelDoc2 ActivateDoc(string path)
         {
-            ModelDoc2 doc = path == null ? null : GetOpenDocument(path);
+            ModelDoc2 doc = GetOpenDocument(path);
             if (doc != null)
             {
                 ActiveDoc = doc;
