@@ -44,15 +44,18 @@ namespace ModelColorTool.Interface {
         /// <returns></returns>
         private string GetCompDisplayName(string useName) {
             string displayName = null;
-            // Keeps only the text after the last '/', then turns the last '-' into angle brackets,
-            // so "Sub1-1/Part1-2" gives "Part1<2>"; a name without '-' gives null.
+            // Keeps the parent path up to the last '/', which GetComponentByName needs for a
+            // component inside a subassembly, and turns the last '-' after it into angle brackets,
+            // so "Sub1-1/Part1-2" gives "Sub1-1/Part1<2>"; a name without '-' there gives null.
+            string parentPath = "";
             int index = useName.LastIndexOf('/');
             if (index != -1) {
+                parentPath = useName.Remove(index + 1);
                 useName = useName.Substring(index + 1);
             }
             int lastIndex = useName.LastIndexOf('-');
             if (lastIndex != -1) {
-                displayName = useName.Remove(lastIndex) + "<" + useName.Substring(lastIndex + 1) + ">";
+                displayName = parentPath + useName.Remove(lastIndex) + "<" + useName.Substring(lastIndex + 1) + ">";
             }
             return displayName;
         }

@@ -144,8 +144,8 @@ namespace ModelColorTool.ViewModel
                 {
                     System.IO.Directory.CreateDirectory(directory);
                 }
-                GlobalVar._colorLabels = ColorLabelList;
                 AppMethod.Serialize(AppConst.COLORLABELCONFIG, ColorLabelList);
+                GlobalVar._colorLabels = ColorLabelList;
             }
             catch (Exception ex)
             {

@@ -56,12 +56,11 @@ namespace SolidWorks.Interop.sldworks
         }
 
         /// <summary>
-        /// 按全名或其最后一段（“/”之后）查找组件
+        /// 按全名查找组件，子装配体中的组件名为“父名/名”
         /// </summary>
         public Component2 GetComponentByName(string name)
         {
-            return AllComponents().FirstOrDefault(c => c.Name2 == name)
-                ?? AllComponents().FirstOrDefault(c => c.Name2.Substring(c.Name2.LastIndexOf('/') + 1) == name);
+            return AllComponents().FirstOrDefault(c => c.Name2 == name);
         }
 
         /// <summary>

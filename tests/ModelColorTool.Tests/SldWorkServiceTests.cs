@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using MD_SW_ConnectSW;
 using MD_SW_ExMethod;
 using ModelColorTool.Interface;
+using ModelColorTool.ViewModel;
 using SolidWorks.Interop.sldworks;
 using Xunit;
 
@@ -95,6 +97,41 @@ namespace ModelColorTool.Tests
             _service.RemovePartColor(path, true);
 
             Assert.Equal(new double[] { 1, 0, 0 }, Values(assembly.MaterialPropertyValues).Take(3));
+        }
+
+        /// <summary>
+        /// 组件模式：树由 ReloadModel 所用的 GetCompTree 建立（ReloadModel 本身在 Mono 上不能运行），
+        /// 按节点名着色、还原、选中的是子装配体中的那个组件
+        /// </summary>
+        [Fact]
+        public void CompColor_ReachesTheNodesComponentInsideASubassembly()
+        {
+            Write("Part1.SLDPRT", "color=0,0,255");
+            Write("Part2.SLDPRT", "color=0,0,255");
+            Write("Sub1.SLDASM", "comp=Part1.SLDPRT", "comp=Part2.SLDPRT");
+            string path = Write("Asm2.SLDASM", "comp=Part1.SLDPRT", "comp=Sub1.SLDASM");
+            var assembly = (AssemblyDoc)SW_ExMethod.MD_SW_OpenDoc(ConnectSW.iSwApp, path);
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(SldWorkService).GetField("_modelPath", flags).SetValue(_service, path);
+            Assert.True(_service.CheckActivityModel());
+            var root = new DocViewModel("Asm2.SLDASM", path, null, null);
+            foreach (object comp in (object[])assembly.GetComponents(true))
+            {
+                typeof(SldWorkService).GetMethod("GetCompTree", flags).Invoke(_service, new[] { comp, root });
+            }
+            DocViewModel[] nested = root.ChildDocs[1].ChildDocs.ToArray();
+
+            _service.SetCompColor(nested[0].DocName, "255,0,0", "暗淡的");
+            _service.SetCompColor(nested[1].DocName, "0,255,0", "暗淡的");
+            Assert.Null(assembly.GetComponentByName("Part1-1").MaterialPropertyValues);
+            Assert.Equal(new double[] { 1, 0, 0 }, Values(assembly.GetComponentByName("Sub1-1/Part1-1").MaterialPropertyValues).Take(3));
+            Assert.Equal(new double[] { 0, 1, 0 }, Values(assembly.GetComponentByName("Sub1-1/Part2-1").MaterialPropertyValues).Take(3));
+
+            _service.SelectionComponent(nested[1].DocName);
+            Assert.Equal(new[] { assembly.GetComponentByName("Sub1-1/Part2-1") }, assembly.Selection);
+
+            _service.RemoveCompColor(nested[1].DocName);
+            Assert.Null(assembly.GetComponentByName("Sub1-1/Part2-1").MaterialPropertyValues);
         }
     }
 }
