@@ -206,7 +206,7 @@ namespace ModelColorTool.Interface {
         //递归获取模型文件引用关系
         private void GetDocTree(string path, DocViewModel parentsDoc, DocViewModel totalAsm)
         {
-            double[] temStrings;
+            double[] matProp;
             string[] deps;
             DocViewModel childDoc;
             if (Path.GetExtension(path).ToUpper() == ".SLDASM")
@@ -225,20 +225,20 @@ namespace ModelColorTool.Interface {
                             childDoc = docs.Find(new Predicate<DocViewModel>(d => d.DocPath == deps[i]));
                             if (childDoc == null)
                             {
-                                ModelDoc2 _swDoc = (ModelDoc2)_swApp.GetOpenDocument(deps[i]);
+                                ModelDoc2 swDoc = (ModelDoc2)_swApp.GetOpenDocument(deps[i]);
                                 // Referenced files not open in SolidWorks are skipped; progress
                                 // still advances so the count reaches its maximum.
-                                if (_swDoc == null)
+                                if (swDoc == null)
                                 {
                                     GlobalVar._progressBar.Value++;
                                     continue;
                                 }
-                                temStrings = (double[])_swDoc.MaterialPropertyValues;
+                                matProp = (double[])swDoc.MaterialPropertyValues;
                                 // Colour values are scaled but not rounded, so a channel of 0.5 is
                                 // shown as "127.5".
-                                string color = string.Format("{0},{1},{2}", temStrings[0] * 255, temStrings[1] * 255, temStrings[2] * 255);
+                                string color = string.Format("{0},{1},{2}", matProp[0] * 255, matProp[1] * 255, matProp[2] * 255);
                                 childDoc = new DocViewModel(deps[i], color, parentsDoc);
-                                childDoc.PropValueList = GetPropertyValue(_swDoc, null, true, true);
+                                childDoc.PropValueList = GetPropertyValue(swDoc, null, true, true);
                                 docs.Add(childDoc);
                                 GlobalVar._progressBar.Value++;
                             }
@@ -258,9 +258,9 @@ namespace ModelColorTool.Interface {
                 GlobalVar._progressBar.Value++;
                 return;
             }
-            double[] temStrings = (double[])comp.MaterialPropertyValues;
+            double[] matProp = (double[])comp.MaterialPropertyValues;
             // "无" marks a component with no colour applied at component level.
-            string color = temStrings != null ? string.Format("{0},{1},{2}", temStrings[0] * 255, temStrings[1] * 255, temStrings[2] * 255) : "无";
+            string color = matProp != null ? string.Format("{0},{1},{2}", matProp[0] * 255, matProp[1] * 255, matProp[2] * 255) : "无";
             DocViewModel item = new DocViewModel(GetCompDisplayName(comp.Name2), comp.GetPathName(), color, parentsDoc);
             item.PropValueList = GetPropertyValue(comp.GetModelDoc2(), null, true, true);
             parentsDoc.ChildDocs.Add(item);
@@ -335,18 +335,18 @@ namespace ModelColorTool.Interface {
         public DocViewModel ReloadModel(AsmLoadMode load) {
             // Stays true only until GetPathName succeeds, so a COM error from an already closed
             // model returns null quietly, while later COM errors are reported.
-            bool COMException = true;
+            bool pathNotRead = true;
             try {
                 if (_swModel == null) {
                     return null;
                 }
                 _modelPath = _swModel.GetPathName();
-                COMException = false;
-                AssemblyDoc _swAsm = (AssemblyDoc)_swModel;
+                pathNotRead = false;
+                AssemblyDoc swAsm = (AssemblyDoc)_swModel;
                 // Lightweight components are fully resolved first so that their model documents
                 // and material values can be read.
-                if (_swAsm.GetLightWeightComponentCount() > 0) {
-                    _swAsm.ResolveAllLightweight();
+                if (swAsm.GetLightWeightComponentCount() > 0) {
+                    swAsm.ResolveAllLightweight();
                 }
                 DocViewModel totalAsm = null;
                 switch (load) {
@@ -355,8 +355,8 @@ namespace ModelColorTool.Interface {
                         // The maximum counts every component at all levels, while
                         // GetComponents(true) returns only top-level ones; the nested ones are
                         // reached through GetChildren in GetCompTree.
-                        GlobalVar._progressBar.Show("正在读取组件信息...", _swAsm.GetComponentCount(false));
-                        var comps = _swAsm.GetComponents(true);
+                        GlobalVar._progressBar.Show("正在读取组件信息...", swAsm.GetComponentCount(false));
+                        var comps = swAsm.GetComponents(true);
                         if (comps != null) {
                             foreach (Component2 comp in (IEnumerable<object>)comps) {
                                 GetCompTree(comp, totalAsm);
@@ -376,7 +376,7 @@ namespace ModelColorTool.Interface {
                 }
                 return totalAsm;
             } catch (COMException cer) {
-                if (COMException == true) {
+                if (pathNotRead) {
                     return null;
                 }
                 MainWinMsgMethod.MsgErrorBox("模型加载失败：" + cer.Message);

@@ -220,10 +220,10 @@ namespace ModelColorTool.ViewModel
                                 foreach (var text in doc.PropValueList)
                                 {
                                     //如果该文件存在values属性
-                                    var the = doc.LabelList.Find(l => l.Caption == text);
-                                    if (the != null)
+                                    var label = doc.LabelList.Find(l => l.Caption == text);
+                                    if (label != null)
                                     {
-                                        doc.SelectLabel = the;
+                                        doc.SelectLabel = label;
                                         doc.NewColor = doc.SelectLabel.RgbColor;
                                         doc.IsLock = true;
                                         break;
@@ -410,7 +410,7 @@ namespace ModelColorTool.ViewModel
                     }
 
                     //用一个线程执行
-                    Task cthread = new Task(delegate
+                    Task clearTask = new Task(delegate
                         {
                             //移除颜色
                             try
@@ -458,7 +458,7 @@ namespace ModelColorTool.ViewModel
                         }
                     );
 
-                    cthread.Start();
+                    clearTask.Start();
                 }
             );
 
@@ -609,10 +609,10 @@ namespace ModelColorTool.ViewModel
                     foreach (var text in doc.PropValueList)
                     {
                         //如果该文件存在values属性
-                        var the = doc.LabelList.Find(l => l.Caption == text);
-                        if (the != null)
+                        var label = doc.LabelList.Find(l => l.Caption == text);
+                        if (label != null)
                         {
-                            doc.SelectLabel = the;
+                            doc.SelectLabel = label;
                             doc.NewColor = doc.SelectLabel.RgbColor;
                             doc.IsLock = true;
                             break;

@@ -111,9 +111,9 @@ namespace ModelColorTool.ViewModel
                 if (await _msgMethod.MsgYesNoBox("存在无名标签，继续将被抛弃，是否继续？") ==
                     MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative)
                 {
-                    foreach (ColorLabel labels in emptyLabels)
+                    foreach (ColorLabel label in emptyLabels)
                     {
-                        ColorLabelList.Remove(labels);
+                        ColorLabelList.Remove(label);
                     }
                 }
                 else
