@@ -70,7 +70,7 @@ namespace ModelColorTool.Interface {
         private bool SetMaterialProperty(string optical, string rgbColor, ref double[] matProp) {
             // "空" means no colour was chosen; returning false tells the caller not to write
             // anything back.
-            if (rgbColor == "空")
+            if (rgbColor == AppConst.NULL)
             {
                 return false;
             }
@@ -99,7 +99,7 @@ namespace ModelColorTool.Interface {
             // colour changes.
             switch (optical)
             {
-                case "暗淡的":
+                case AppConst.DARK:
                     matProp[3] = 1;
                     matProp[4] = 1;
                     matProp[5] = 1;
@@ -107,7 +107,7 @@ namespace ModelColorTool.Interface {
                     matProp[7] = 0;
                     matProp[8] = 0;
                     break;
-                case "光亮的":
+                case AppConst.BRIGHT:
                     matProp[3] = 1;
                     matProp[4] = 1;
                     matProp[5] = 1;
@@ -115,7 +115,7 @@ namespace ModelColorTool.Interface {
                     matProp[7] = 0;
                     matProp[8] = 0.1;
                     break;
-                case "标准的":
+                case AppConst.STANDARD:
                     matProp[3] = 1;
                     matProp[4] = 1;
                     matProp[5] = 1;
@@ -123,7 +123,7 @@ namespace ModelColorTool.Interface {
                     matProp[7] = 0;
                     matProp[8] = 0;
                     break;
-                case "透明的":
+                case AppConst.TRANSPARENT:
                     matProp[3] = 1;
                     matProp[4] = 1;
                     matProp[5] = 1;

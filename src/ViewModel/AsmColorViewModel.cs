@@ -502,7 +502,7 @@ namespace ModelColorTool.ViewModel
                         foreach (var doc in docsCollection)
                         {
                             // Nodes without a label use the optics name "默认的".
-                            var opticsName = doc.SelectLabel?.Optics ?? "默认的";
+                            var opticsName = doc.SelectLabel?.Optics ?? AppConst.DEFAULT;
                             switch (LoadMode)
                             {
                                 case AsmLoadMode.Component:

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Microsoft.Practices.Prism.ViewModel;
+using ModelColorTool.Public;
 
 namespace ModelColorTool.ViewModel
 {
@@ -19,8 +20,8 @@ namespace ModelColorTool.ViewModel
         {
             rgbColor = "202,209,238";
             // The default finish is the first entry of OpticsList.
-            optics = "默认的";
-            OpticsList = new List<string>() { "默认的", "暗淡的" ,"光亮的", "标准的", "透明的" };
+            optics = AppConst.DEFAULT;
+            OpticsList = new List<string>() { AppConst.DEFAULT, AppConst.DARK, AppConst.BRIGHT, AppConst.STANDARD, AppConst.TRANSPARENT };
         }
 
         public string Caption
