@@ -222,7 +222,7 @@ namespace ModelColorTool.Interface {
                         {
                             // A file used by several assemblies is read once and shared, but it is
                             // still attached and walked under every parent that references it.
-                            childDoc = docs.Find(new Predicate<DocViewModel>(d => d.DocPath == deps[i]));
+                            childDoc = docs.Find(d => d.DocPath == deps[i]);
                             if (childDoc == null)
                             {
                                 ModelDoc2 swDoc = (ModelDoc2)_swApp.GetOpenDocument(deps[i]);
@@ -513,8 +513,7 @@ namespace ModelColorTool.Interface {
                 // Any failure is ignored, so an unknown name leaves nothing selected once the
                 // earlier selection has been cleared.
                 _swModel.ClearSelection();
-                AssemblyDoc assy;
-                assy = (AssemblyDoc)_swModel;
+                AssemblyDoc assy = (AssemblyDoc)_swModel;
                 assy.GetComponentByName(GetCompUseName(compName)).Select(true);
             } catch (Exception) {
             }

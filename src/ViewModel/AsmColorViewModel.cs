@@ -24,7 +24,7 @@ namespace ModelColorTool.ViewModel
     public class AsmColorViewModel : NotificationObject
     {
         private bool _isAllLock;
-        private AsmLoadMode _loadMode=new AsmLoadMode();
+        private AsmLoadMode _loadMode;
         private bool _labelEnable;
 
         private I3DApp _3DApp = new SldWorkService();

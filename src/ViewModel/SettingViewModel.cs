@@ -69,7 +69,7 @@ namespace ModelColorTool.ViewModel
             // whatever colour it last held.
             if (DataConverAndVer.ColorStrToRgb(lbl.RgbColor, out r, out g, out b))
             {
-                Color color = Color.FromArgb(Convert.ToInt32(r), Convert.ToInt32(g), Convert.ToInt32(b));
+                Color color = Color.FromArgb(r, g, b);
                 GlobalVar._colorDialog.Color = color;
             }
             if (GlobalVar._colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
